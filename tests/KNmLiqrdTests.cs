@@ -41,24 +41,16 @@ namespace KNmLiqrdBD.Tests
         }
 
         [Fact]
-        public void ConnectsAndLogsIn()
-        {
-            object datosLogin;
-            string txtError;
-            kNmLiqrd.Set_Appserver("localhost:" + servidor.Puerto, "KNmLiqrdWCF");
-            Assert.Equal(0, kNmLiqrd.ProgramLogin(new object[] { "ana" }, out datosLogin, out txtError));
-            Assert.Equal(new object[] { "ana" }, datosLogin);
-            Assert.Equal("", txtError);
-        }
-
-        [Fact]
-        public void LoginRefusedOrUnreachable()
+        public void ConnectsAndLogsInOrIsRefused()
         {
             object datosLogin;
             string txtError;
             kNmLiqrd.Set_Appserver("localhost:" + servidor.Puerto, "KNmLiqrdWCF");
             Assert.Equal(1, kNmLiqrd.ProgramLogin(new object[] { "" }, out datosLogin, out txtError));
             Assert.Equal("Login rechazado: falta el usuario", txtError);
+            Assert.Equal(0, kNmLiqrd.ProgramLogin(new object[] { "ana" }, out datosLogin, out txtError));
+            Assert.Equal(new object[] { "ana" }, datosLogin);
+            Assert.Equal("", txtError);
 
             servidor.Detener();
             kNmLiqrd.Set_Appserver("localhost:" + servidor.Puerto, "KNmLiqrdWCF");
