@@ -24,12 +24,12 @@ namespace KNmLiqrdBD.Tests
             get { return kNmLiqrd; }
         }
 
-        int Conectar(object usuario)
+        void Conectar(object usuario)
         {
             object datosLogin;
             string txtError;
             kNmLiqrd.Set_Appserver("localhost:" + servidor.Puerto, "KNmLiqrdWCF");
-            return kNmLiqrd.ProgramLogin(new object[] { usuario }, out datosLogin, out txtError);
+            kNmLiqrd.ProgramLogin(new object[] { usuario }, out datosLogin, out txtError);
         }
 
         object[] Leer(String provider, ref object parametros)
