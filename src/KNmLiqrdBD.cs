@@ -147,12 +147,8 @@ namespace KNmLiqrdBD
             }
             catch (TimeoutException ex3)
             {
-                InicializaServer();
-                result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (result == null)
-                    return DBNull.Value;
-                else
-                    return result;
+                // The server may still apply a delta that timed out, so it is not sent again.
+                throw new COMException(ex3.GetType().FullName + Message);
             }
             catch (Exception ex2)
             {
@@ -582,12 +578,8 @@ namespace KNmLiqrdBD
             }
             catch (TimeoutException ex)
             {
-                InicializaServer();
-                pDataINwcf = (object[])pDataIN;
-                int result = com.EjecutarSQL(pDataINwcf, out pDataOUTwcf, out pStError);
-                pDataOUT = pDataOUTwcf;
-
-                return result;
+                // The server may still complete a statement that timed out, so it is not run again.
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KNmLiqrdBD.Tests
@@ -38,6 +40,17 @@ namespace KNmLiqrdBD.Tests
             object[] registros = (object[])AppServer.AS_GetRecords(provider, -1, out recsOut, 0, null, ref parametros, ref ownerData);
             Assert.Equal(registros.Length, recsOut);
             return registros;
+        }
+
+        /// <summary>
+        /// Pauses the stand-in and gives the channel a time-out of one second, so the next call
+        /// times out.
+        /// </summary>
+        void Pausar()
+        {
+            object com = typeof(KNmLiqrd).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(kNmLiqrd);
+            ((IContextChannel)com).OperationTimeout = TimeSpan.FromSeconds(1);
+            servidor.Pausar();
         }
 
         [Fact]
@@ -141,6 +154,18 @@ namespace KNmLiqrdBD.Tests
             Assert.EndsWith(Inactividad, ex.Message);
             Assert.Equal(0, kNmLiqrd.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
             Assert.Equal(new object[] { "SELECT 1" }, datos);
+
+            // A write that times out may still be done by the server, so it is not sent again.
+            Pausar();
+            int errorCount;
+            ex = Assert.Throws<COMException>(() => AppServer.AS_ApplyUpdates("Nomina", new object[] { 1 }, 0, out errorCount, ref ownerData));
+            Assert.EndsWith(Inactividad, ex.Message);
+            servidor.Detener();
+            servidor.Iniciar();
+            Conectar("ana");
+            Pausar();
+            ex = Assert.Throws<COMException>(() => kNmLiqrd.EjecutarSQL(new object[] { "UPDATE" }, out datos, out error));
+            Assert.EndsWith(Inactividad, ex.Message);
         }
 
         [Fact]

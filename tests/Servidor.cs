@@ -64,6 +64,14 @@ namespace KNmLiqrdBD.Tests
             g_proceso.WaitForExit();
         }
 
+        /// <summary>
+        /// Pauses the stand-in, so that it answers no call until it is ended.
+        /// </summary>
+        public void Pausar()
+        {
+            Process.Start("kill", new String[] { "-STOP", g_proceso.Id.ToString() }).WaitForExit();
+        }
+
         public void Dispose()
         {
             if (!g_proceso.HasExited)
