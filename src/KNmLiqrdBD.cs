@@ -66,6 +66,8 @@ namespace KNmLiqrdBD
         /// </summary>
         void InicializaServer()
         {
+            // The channel that failed is aborted before it is replaced, so its session is released.
+            ((IClientChannel)com).Abort();
             this.Set_Appserver(g_valueA, g_valueB);
             int result = 0;
             result = this.ProgramLogin(this.g_data_in, out g_data_out, out g_Txterror);
