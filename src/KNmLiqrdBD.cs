@@ -135,7 +135,7 @@ namespace KNmLiqrdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException KtsEx)
+            catch (CommunicationException)
             {
                 // Only one retry is made. An exception raised inside this catch block is not
                 // handled by the sibling catches below, so a second failure reaches the COM caller
@@ -147,14 +147,14 @@ namespace KNmLiqrdBD
                 else
                     return result;
             }
-            catch (TimeoutException ex3)
+            catch (TimeoutException ex)
             {
                 // The server may still apply a delta that timed out, so it is not sent again.
-                throw new COMException(ex3.GetType().FullName + Message);
+                throw new COMException(ex.GetType().FullName + Message);
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                throw new COMException(ex2.GetType().FullName + ex2.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -195,23 +195,23 @@ namespace KNmLiqrdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException KtsEx)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object ReturnValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrPar, ref OwnerData);
                 Params = "";
                 return ReturnValue;
             }
-            catch (TimeoutException ex3)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object ReturnValue = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrPar, ref OwnerData);
                 Params = "";
                 return ReturnValue;
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                throw new COMException(ex2.GetType().FullName + ex2.Message);
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -236,7 +236,7 @@ namespace KNmLiqrdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException KtsEx)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, arrPar);
@@ -261,7 +261,7 @@ namespace KNmLiqrdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException KtsEx)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -286,7 +286,7 @@ namespace KNmLiqrdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException KtsEx)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -311,7 +311,7 @@ namespace KNmLiqrdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException KtsEx)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -569,7 +569,7 @@ namespace KNmLiqrdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException KtsEx)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 pDataINwcf = (object[])pDataIN;
