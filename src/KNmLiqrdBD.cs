@@ -31,7 +31,7 @@ namespace KNmLiqrdBD
     /// The class GUID and ProgId are what the client uses to create the object, so they must stay
     /// fixed. AutoDual also exposes the AppServer methods through the class interface.
     /// </summary>
-    [ComVisible(true), System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.AutoDual), Guid("474DE8BF-E256-4593-A0C3-21E92287C5E8"), ProgId("KNmLiqrdBD.KNmLiqrd")]
+    [ComVisible(true), ClassInterface(ClassInterfaceType.AutoDual), Guid("474DE8BF-E256-4593-A0C3-21E92287C5E8"), ProgId("KNmLiqrdBD.KNmLiqrd")]
     public class KNmLiqrd : IComAppServer, Midas.IAppServer, IDisposable
     {
         #region Manejo de la Conexion COM
@@ -69,8 +69,7 @@ namespace KNmLiqrdBD
             // The channel that failed is aborted before it is replaced, so its session is released.
             ((IClientChannel)com).Abort();
             this.Set_Appserver(g_valueA, g_valueB);
-            int result = 0;
-            result = this.ProgramLogin(this.g_data_in, out g_data_out, out g_Txterror);
+            int result = this.ProgramLogin(this.g_data_in, out g_data_out, out g_Txterror);
             // A result of 1 means the server refused the replayed login, and its text goes to the
             // client as a COM error. If the login itself hits a transport fault or timeout,
             // ProgramLogin returns 0, so no error is raised here and the caller goes on to retry
@@ -87,7 +86,7 @@ namespace KNmLiqrdBD
             // values after a failure.
             g_valueA = valueA;
             g_valueB = valueB;
-            var client = new ServiceWrapper<KNmLiqrdBD.ServiceReference.IKNmLiqrdWCF>(valueA, valueB as string);
+            var client = new ServiceWrapper<KNmLiqrdBD.ServiceReference.IKNmLiqrdWCF>(valueA, valueB);
             com = client.Channel;
         }
 
@@ -331,7 +330,6 @@ namespace KNmLiqrdBD
             try
             {
                 com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
-                return;
             }
             catch (FaultException ex)
             {
@@ -506,8 +504,7 @@ namespace KNmLiqrdBD
             try
             {
                 object[] pDataINwcf = (object[])pDataIN;
-                int intResultado = com.GenerarRMT(pDataINwcf);
-                return intResultado;
+                return com.GenerarRMT(pDataINwcf);
             }
             catch (FaultException ex)
             {
